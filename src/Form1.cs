@@ -212,6 +212,7 @@ namespace DHTMLTextBoxTest
 			this.dhtmlTextBox1.HtmlDragStart += new Accentra.DHTMLTextBox.DHTMLTextBox.HTMLEventHandler(this.Bubble);
 			this.dhtmlTextBox1.HtmlMouseDown += new Accentra.DHTMLTextBox.DHTMLTextBox.HTMLEventHandler(this.Bubble);
 			this.dhtmlTextBox1.HtmlMouseMove += new Accentra.DHTMLTextBox.DHTMLTextBox.HTMLEventHandler(this.Bubble);
+			this.dhtmlTextBox1.HtmlMouseMove += new Accentra.DHTMLTextBox.DHTMLTextBox.HTMLEventHandler(this.dhtmlTextBox1_MouseMove);
 			this.dhtmlTextBox1.HtmlDeactivate += new Accentra.DHTMLTextBox.DHTMLTextBox.HTMLEventHandler(this.Bubble);
 			this.dhtmlTextBox1.HtmlChanged += new Accentra.DHTMLTextBox.DHTMLTextBox.HTMLEventHandler(this.Bubble);
 			this.dhtmlTextBox1.HtmlFocusIn += new Accentra.DHTMLTextBox.DHTMLTextBox.HTMLEventHandler(this.Bubble);
@@ -251,6 +252,7 @@ namespace DHTMLTextBoxTest
 			this.txtFontSize.Size = new System.Drawing.Size(104, 21);
 			this.txtFontSize.TabIndex = 9;
 			this.txtFontSize.TextChanged += new System.EventHandler(this.txtFontSize_TextChanged);
+			this.txtFontSize.SelectedIndexChanged += new System.EventHandler(this.txtFontSize_TextChanged);
 			this.txtFontSize.Click += new System.EventHandler(this.txtFontSize_Click);
 			// 
 			// textBox1
@@ -407,8 +409,8 @@ namespace DHTMLTextBoxTest
 
 
 		/// <summary>
-		/// Cut and Paste return before the refresh, so the toolbar state is not updated after them.
-		/// Any other failure is shown to the user.
+		/// Runs the button's command, then brings the toolbar state in line with the selection.
+		/// Any failure is shown to the user.
 		/// </summary>
 		private void toolBar1_ButtonClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
 		{
@@ -449,12 +451,10 @@ namespace DHTMLTextBoxTest
                 else if (e.Button == tbCut)
                 {
                     dhtmlTextBox1.Selection.Cut();
-                    return;
                 }
                 else if (e.Button == tbPaste)
                 {
                     dhtmlTextBox1.Selection.Paste();
-                    return;
                 }
                 SelChange(dhtmlTextBox1.document, null);
 			} catch(Exception ex) 
