@@ -124,6 +124,12 @@ namespace mshtml
 			window.FontChanged += look;
 			window.ForeColorChanged += look;
 			window.BackColorChanged += look;
+			this.view.Disposed += delegate
+			{
+				window.FontChanged -= look;
+				window.ForeColorChanged -= look;
+				window.BackColorChanged -= look;
+			};
 			look(null, null);
 			window.Controls.Add(this.view);
 			this.b.Margin(0, this.b.margin[0]);
