@@ -330,11 +330,12 @@ namespace DHTMLTextBoxTest
             if (dhtmlTextBox1.Selection.FontSize.ToString() != txtFontSize.Text) 
 			{
 				bFontChanging = true;
-				if(txtFontSize.Text == "0" || txtFontSize.Text=="")
+				string size = dhtmlTextBox1.Selection.FontSize.ToString();
+				if(size == "0" || size=="")
 				{
-					txtFontSize.Text="(default)";
+					size="(default)";
 				}
-                txtFontSize.Text = dhtmlTextBox1.Selection.FontSize.ToString();
+                txtFontSize.Text = size;
 				bFontChanging = false;
 			}
 		}
@@ -378,7 +379,9 @@ namespace DHTMLTextBoxTest
 		private void Form1_Load(object sender, System.EventArgs e)
 		{
 			// get the installed fonts
-            FontFamily[] ff = FontFamily.GetFamilies(this.CreateGraphics());
+            Graphics g = this.CreateGraphics();
+            FontFamily[] ff = FontFamily.GetFamilies(g);
+            g.Dispose();
 			for(int i = 0; i < ff.Length; i++)
 			{
 				FontFamily fff = (FontFamily)ff.GetValue(i);
@@ -389,7 +392,9 @@ namespace DHTMLTextBoxTest
 			// Without the embedded resource, textBox1 keeps its designer text.
 			if(s!=null)
 			{
-                string text = new StreamReader(s).ReadToEnd();
+                StreamReader reader = new StreamReader(s);
+                string text = reader.ReadToEnd();
+                reader.Close();
                 if (text == null)
                 {
                     text = "";
