@@ -384,9 +384,7 @@ namespace DHTMLTextBoxTest
             g.Dispose();
 			for(int i = 0; i < ff.Length; i++)
 			{
-				FontFamily fff = (FontFamily)ff.GetValue(i);
-				string family = fff.Name;
-                txtFont.Items.Add(family);
+                txtFont.Items.Add(ff[i].Name);
             }
 			Stream s = this.GetType().Assembly.GetManifestResourceStream("DHTMLTextBoxTest.MainMenu.xml");
 			// Without the embedded resource, textBox1 keeps its designer text.
